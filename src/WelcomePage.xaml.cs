@@ -1,0 +1,68 @@
+using System;
+using Xamarin.Forms;
+
+namespace RenroFen
+{
+    public partial class WelcomePage : ContentPage
+    {
+        string url;
+
+        public WelcomePage(bool isFirstTime = true)
+        {
+            InitializeComponent();
+        }
+
+        void OnRegister(object sender, EventArgs e)
+        {
+            url = Config.URL_ACTIVATE;
+
+            GoToNextPage();
+        }
+
+        void OnActivate(object sender, EventArgs e)
+        {
+            url = Config.URL_ACTIVATE;
+
+            GoToNextPage();
+        }
+
+        void OnLogin(object sender, EventArgs e)
+        {
+            url = Config.URL_LOGIN;
+
+            GoToNextPage();
+        }
+
+        void OnContinue(object sender, EventArgs e)
+        {
+            url = Config.HOMEPAGE;
+
+            GoToNextPage();
+        }
+
+        /// <summary>
+        /// When the app is already on a RootPage, this reuses its HomePage and closes this modal
+        /// instead of replacing the whole page; otherwise a new RootPage starts on the chosen URL.
+        /// </summary>
+        void GoToNextPage()
+        {
+            var currentPage = Application.Current.MainPage;
+            if (currentPage.GetType() == typeof(RootPage))
+            {
+                var naviPage = ((RootPage)Application.Current.MainPage).Detail as NavigationPage;
+                // Assumes the detail stack's current page is a HomePage; any other page makes
+                // rootPage null and SetURL throws.
+                var rootPage = naviPage.CurrentPage as HomePage;
+
+                rootPage.SetURL(url);
+                rootPage.SetSelectedTabAndMenu(Config.URL_REGISTER);
+
+                Navigation.PopModalAsync();
+            }
+            else
+            {
+                Application.Current.MainPage = new RootPage(url);
+            }
+        }
+    }
+}
