@@ -42,7 +42,7 @@ namespace RenroFen
         {
             if (!String.IsNullOrEmpty(Config.Username))
             {
-                var url = "https://www.retailer.example/app/member-dashboard";
+                var url = "https://www.elredex.example/app/member-dashboard";
                 var currentPage = Application.Current.MainPage;
                 if (currentPage.GetType() == typeof(RootPage))
                 {

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.CurrentActivity;
 using Flurl;
 using Flurl.Http;
 using Rg.Plugins.Popup.Services;
@@ -296,6 +295,7 @@ namespace RenroFen
 				
 				if (response.Status == 1) {					
 					var messages = JsonConvert.DeserializeObject<List<InboxMessage>>(response.Data.ToString());
+					RootPage.TotalUnreadMessage = messages.Count(m => !m.IsRead);
 					inboxListView.ItemsSource = messages;
 					inboxEmptyLayout.IsVisible = !messages.Any();
 					inboxEmptyLayout.HeightRequest = inboxEmptyLayout.IsVisible ? 360 : 0;

@@ -1,14 +1,10 @@
-using Android.Content;
 
-using Android.Graphics;
 
-using Android.Util;
 
 
 
 using Xamarin.Forms;
 
-using Xamarin.Forms.Platform.Android;
 
 
 

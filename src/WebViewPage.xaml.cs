@@ -1,5 +1,4 @@
 using System;
-using Plugin.CurrentActivity;
 using Acr.UserDialogs;
 using Flurl;
 using Flurl.Http;
@@ -9,7 +8,6 @@ using ZXing;
 using ZXing.Net.Mobile.Forms;
 using RenroFen.Inbox;
 using RenroFen.StarDeals;
-using RenroFen.StoreLocator;
 
 using Xamarin.Forms;
 

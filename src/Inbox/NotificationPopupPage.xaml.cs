@@ -67,10 +67,10 @@ namespace RenroFen.Inbox
                     RootPage rp = Application.Current.MainPage as RootPage;
                     NavigationPage np = rp.Detail as NavigationPage;
                     bool hasSecondaryToolbarItem = np.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null;
-                    // On iOS the badge is always shown; elsewhere only when the root page has a
-                    // toolbar item with Priority 0.
+                    // The badge goes on toolbar index 1 on iOS or when the root page has a
+                    // toolbar item with Priority 0, else on index 0.
                     bool showOnlyOnIoS = (Device.RuntimePlatform == Device.iOS) ? true : hasSecondaryToolbarItem;
-                    DependencyService.Get<INative>().SetBadge(np.RootPage, showOnlyOnIoS, RootPage.TotalUnreadMessage.ToString(), Color.Red, Color.White);
+                    DependencyService.Get<INative>().SetBadge(np.RootPage, showOnlyOnIoS ? 1 : 0, RootPage.TotalUnreadMessage.ToString(), Color.Red, Color.White);
                 }
             }
             catch (Exception e)

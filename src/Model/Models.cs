@@ -223,4 +223,20 @@ namespace RenroFen.Model
 
         public string FormattedExpiryDate { get; set; }
     }
+
+    public class InboxMessage
+    {
+        [JsonProperty("id")]
+        public int Id { get; set; }
+        [JsonProperty("title")]
+        public string Title { get; set; }
+        [JsonProperty("content")]
+        public string Content { get; set; }
+        [JsonProperty("created_at")]
+        public string CreatedAt { get; set; }
+        [JsonProperty("allow_delete")]
+        public bool AllowDelete { get; set; }
+        [JsonProperty("is_read")]
+        public bool IsRead { get; set; }
+    }
 }
