@@ -5,8 +5,6 @@ using Android.Content;
 using static Android.Webkit.WebSettings;
 using RenroFen.Droid;
 using Android.Webkit;
-using Android.Runtime;
-using Java.Interop;
 using System.Threading.Tasks;
 
 [assembly: ExportRenderer(typeof(CustomWebView), typeof(CustomWebViewRenderer))]

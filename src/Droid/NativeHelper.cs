@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.Locations;
 using Android.Views;
 using AndroidX.AppCompat.App;
-using AndroidX.AppCompat.Widget;
 using RenroFen;
 using RenroFen.Droid;
 using Plugin.CurrentActivity;
