@@ -25,9 +25,9 @@ namespace StandIn
             queue.Add(action);
         }
 
-        internal static void Start(Action whenQueueEmpties)
+        internal static void Start(Action afterEachWork)
         {
-            settled = whenQueueEmpties;
+            settled = afterEachWork;
             queue = new BlockingCollection<Action>();
             var ready = new ManualResetEventSlim();
             thread = new Thread(() => Loop(ready)) { IsBackground = true, Name = "main" };
@@ -44,7 +44,8 @@ namespace StandIn
             foreach (var action in queue.GetConsumingEnumerable())
             {
                 Run(action);
-                if (queue.Count == 0 && settled != null)
+                // As the platform does after each change, the phone updates what it shows.
+                if (settled != null)
                 {
                     Interlocked.Increment(ref pending);
                     Run(settled);
