@@ -116,7 +116,7 @@ namespace RenroFen
 				return;					
 			}
 
-			if (e.Url.Contains (".pdf")) {
+			if (e.Url.Contains (".pdf") && !e.Url.StartsWith ("file:")) {
 				if (Device.RuntimePlatform == Device.Android) {
 					string toGo = "http://pdfarchive.example:8008/" + e.Url;
 					toGo = string.Format ("file:///android_asset/pdfjs/web/viewer.html?file={0}", toGo);
