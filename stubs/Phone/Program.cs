@@ -52,6 +52,7 @@ namespace RenroFen.PhoneConsole
                     }
                     catch (Exception e) when (!(e is TimeoutException))
                     {
+                        Console.Error.WriteLine(e);
                         screen.WriteLine("?? " + e.Message);
                     }
                     screen.WriteLine("----");

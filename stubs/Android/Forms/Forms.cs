@@ -67,7 +67,7 @@ namespace Xamarin.Forms
             public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 await PhoneNetwork.Client.GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
 
             /// <summary>An intent for the URI: the phone's apps handle these schemes; any other has no app.</summary>
             public void OpenUriAction(Uri uri)
@@ -87,6 +87,19 @@ namespace Xamarin.Forms
                 var size = text == null ? new Size(40, 40) : new Size(Math.Min(widthConstraint, 8 * text.Length), 20);
                 return new SizeRequest(size);
             }
+        }
+
+        /// <summary>The app's private files (Forms keeps its image cache there), in the phone's storage folder.</summary>
+        class AppStore : IIsolatedStorageFile
+        {
+            static string Full(string path) => System.IO.Path.Combine(StorageFolder, "files", path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Full(path)));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         class PhoneTicker : Ticker

@@ -88,6 +88,7 @@ namespace StandIn
             Exception error = null;
             MainThread.Post(() => { try { result = func(); } catch (Exception e) { error = e; } });
             MainThread.WaitIdle();
+            while (error is TargetInvocationException) error = error.InnerException;
             if (error != null) throw new InvalidOperationException(error.Message, error);
             return result;
         }

@@ -28,7 +28,7 @@ namespace StandIn
             if (Toolbar != null && shownPages.Any(p => p is NavigationPage))
             {
                 var bar = string.Join(" | ", menuItems.Select((item, i) => item.Text + Badge(i)));
-                var title = new[] { Leaf(Window).Navigation.NavigationStack.Count > 1 ? "<" : null, logo?.Visibility == Android.Views.ViewStates.Visible ? "logo" : null, Leaf(Window).Title };
+                var title = new[] { Leaf(Window).Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(Leaf(Window)) ? "<" : null, logo?.Visibility == Android.Views.ViewStates.Visible ? "logo" : null, Leaf(Window).Title };
                 text.AppendLine($"[{string.Join(" ", title.Where(t => !string.IsNullOrEmpty(t)))}] {bar}");
             }
             foreach (var layer in Layers())
@@ -87,8 +87,10 @@ namespace StandIn
             {
                 var line = Line(e);
                 if (!string.IsNullOrWhiteSpace(line)) yield return line;
-                if (e is ListView list)
-                    foreach (var (cell, i) in Cells(list)) yield return "- " + CellText(cell);
+                if (e is ListView list && list.Header is View header)
+                    foreach (var headerLine in Lines(header)) yield return headerLine;
+                if (e is ListView rows)
+                    foreach (var (cell, i) in Cells(rows)) yield return "- " + CellText(cell);
                 if (e is CarouselView carousel && carousel.ItemsSource is IList slides && slides.Count > 0)
                 {
                     var index = Math.Max(0, Math.Min(carousel.SelectedIndex, slides.Count - 1));
