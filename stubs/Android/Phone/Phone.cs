@@ -107,6 +107,7 @@ namespace StandIn
         {
             if (page is NavigationPage navigation) return Leaf(navigation.CurrentPage);
             if (page is MasterDetailPage root) return Leaf(root.Detail);
+            if (page is TabbedPage tabs) return Leaf(tabs.CurrentPage);
             return page;
         }
 

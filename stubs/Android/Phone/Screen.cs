@@ -36,7 +36,7 @@ namespace StandIn
                 text.AppendLine($"== {(layer as Page)?.Title ?? layer.GetType().Name} ==");
                 foreach (var line in Lines(layer)) text.AppendLine(line);
             }
-            if (Window is TabbedPage tabs)
+            if (Chain(Window).OfType<TabbedPage>().FirstOrDefault() is TabbedPage tabs)
                 text.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"*{c.Title}*" : c.Title)));
             if (UserDialogs.IsLoading) text.AppendLine($"(loading {UserDialogs.LoadingTitle})");
             foreach (var alert in alerts)
@@ -68,7 +68,8 @@ namespace StandIn
 
         static IEnumerable<Element> Children(Element element)
         {
-            if (element is ListView || element is CarouselView) return Enumerable.Empty<Element>();
+            if (element is ListView list) return list.Header is View header ? new[] { header } : Enumerable.Empty<Element>();
+            if (element is CarouselView) return Enumerable.Empty<Element>();
             return ((IElementController)element).LogicalChildren;
         }
 
@@ -81,23 +82,21 @@ namespace StandIn
                 foreach (var e in Visible(child)) yield return e;
         }
 
-        static IEnumerable<string> Lines(Element root)
+        static IEnumerable<string> Lines(Element e)
         {
-            foreach (var e in Visible(root))
+            if (e is VisualElement v && !v.IsVisible) yield break;
+            var line = Line(e);
+            if (!string.IsNullOrWhiteSpace(line)) yield return line;
+            foreach (var child in Children(e))
+                foreach (var childLine in Lines(child)) yield return childLine;
+            if (e is ListView list)
+                foreach (var (cell, i) in Cells(list)) yield return "- " + CellText(cell);
+            if (e is CarouselView carousel && carousel.ItemsSource is IList slides && slides.Count > 0)
             {
-                var line = Line(e);
-                if (!string.IsNullOrWhiteSpace(line)) yield return line;
-                if (e is ListView list && list.Header is View header)
-                    foreach (var headerLine in Lines(header)) yield return headerLine;
-                if (e is ListView rows)
-                    foreach (var (cell, i) in Cells(rows)) yield return "- " + CellText(cell);
-                if (e is CarouselView carousel && carousel.ItemsSource is IList slides && slides.Count > 0)
-                {
-                    var index = Math.Max(0, Math.Min(carousel.SelectedIndex, slides.Count - 1));
-                    var content = carousel.ItemTemplate?.CreateContent() as View;
-                    if (content != null) content.BindingContext = slides[index];
-                    yield return $"carousel {index + 1}/{slides.Count}: {(content == null ? slides[index]?.ToString() : Flat(content))}";
-                }
+                var index = Math.Max(0, Math.Min(carousel.SelectedIndex, slides.Count - 1));
+                var content = carousel.ItemTemplate?.CreateContent() as View;
+                if (content != null) content.BindingContext = slides[index];
+                yield return $"carousel {index + 1}/{slides.Count}: {(content == null ? slides[index]?.ToString() : Flat(content))}";
             }
         }
 
@@ -117,6 +116,9 @@ namespace StandIn
                     var region = map.VisibleRegion;
                     var pins = string.Join("; ", map.Pins.Select(pin => $"{pin.Label} ({pin.Address}) at {pin.Position.Latitude:0.####},{pin.Position.Longitude:0.####}"));
                     return region == null ? $"map: {pins}" : $"map {region.Center.Latitude:0.####},{region.Center.Longitude:0.####} span {region.LatitudeDegrees:0.####}: {pins}";
+                case Image image when image.Source is UriImageSource || image.Source is FileImageSource:
+                    var source = (image.Source as UriImageSource)?.Uri.ToString() ?? ((FileImageSource)image.Source).File;
+                    return $"(image {source.Substring(source.LastIndexOf('/') + 1)})";
                 case WebView web: return $"web {Url(web)} : {WebText(web)}";
                 default: return null;
             }
@@ -180,6 +182,8 @@ namespace StandIn
                 var item = menuItems.FirstOrDefault(i => Same(i.Text, target));
                 if (item != null) { ((IMenuItemController)item).Activate(); return; }
             }
+            var tab = Chain(Window).OfType<TabbedPage>().FirstOrDefault()?.Children.FirstOrDefault(c => Same(c.Title, target));
+            if (tab != null && top == Leaf(Window)) { ((TabbedPage)tab.Parent).CurrentPage = tab; return; }
             var found = Named(top, target) ?? Visible(top).FirstOrDefault(e => Same(Text(e), target)) ?? Row(top, target, true)
                 ?? Visible(top).FirstOrDefault(e => Text(e)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0) ?? Row(top, target, false);
             if (found == null)
