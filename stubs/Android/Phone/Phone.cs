@@ -36,7 +36,7 @@ namespace StandIn
         public static Phone Start(string storageFolder)
         {
             Directory.CreateDirectory(storageFolder);
-            var phone = new Phone();
+            var phone = current = new Phone();
             MainThread.Errors.Clear();
             lock (PhoneState.Notes) PhoneState.Notes.Clear();
             PhoneState.Gps = null;

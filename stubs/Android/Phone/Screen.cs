@@ -105,7 +105,7 @@ namespace StandIn
             switch (e)
             {
                 case Button b: return $"[{b.Text}]";
-                case Label l: return Bold(l.FontAttributes, l.Text ?? l.FormattedText?.ToString());
+                case Label l: return Bold(l.FontAttributes, l.TextType == TextType.Html ? System.Text.RegularExpressions.Regex.Replace(l.Text ?? "", "<[^>]+>", "") : l.Text ?? l.FormattedText?.ToString());
                 case SearchBar s: return $"<{s.Placeholder}: {s.Text}>";
                 case Entry en: return $"<{en.Placeholder}: {(en.IsPassword ? new string('*', en.Text?.Length ?? 0) : en.Text)}>";
                 case Editor ed: return $"<{ed.Placeholder}: {ed.Text}>";
@@ -246,7 +246,6 @@ namespace StandIn
 
         void Act(Action action)
         {
-            current = this;
             lock (PhoneState.Notes) PhoneState.Notes.Clear();
             lock (MainThread.Errors) MainThread.Errors.Clear();
             Run(action);
