@@ -93,7 +93,11 @@ namespace StandIn
             return result;
         }
 
-        public void Dispose() => MainThread.Stop();
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MainThread.Stop();
+        }
 
         public void SetGps(double latitude, double longitude) => PhoneState.Gps = (latitude, longitude);
 

@@ -29,7 +29,7 @@ namespace StandIn
             {
                 var bar = string.Join(" | ", menuItems.Select((item, i) => item.Text + Badge(i)));
                 var title = new[] { Leaf(Window).Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(Leaf(Window)) ? "<" : null, logo?.Visibility == Android.Views.ViewStates.Visible ? "logo" : null, Leaf(Window).Title };
-                text.AppendLine($"[{string.Join(" ", title.Where(t => !string.IsNullOrEmpty(t)))}] {bar}");
+                text.AppendLine($"[{string.Join(" ", title.Where(t => !string.IsNullOrEmpty(t)))}] {bar}".TrimEnd());
             }
             foreach (var layer in Layers())
             {
@@ -38,7 +38,7 @@ namespace StandIn
             }
             if (Chain(Window).OfType<TabbedPage>().FirstOrDefault() is TabbedPage tabs)
                 text.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"*{c.Title}*" : c.Title)));
-            if (UserDialogs.IsLoading) text.AppendLine($"(loading {UserDialogs.LoadingTitle})");
+            if (UserDialogs.IsLoading) text.AppendLine($"(loading {UserDialogs.LoadingTitle})".Replace(" )", ")"));
             foreach (var alert in alerts)
                 text.AppendLine($"!! {string.Join(": ", new[] { alert.Title, alert.Message }.Where(t => !string.IsNullOrEmpty(t)))} [{alert.Cancel}]{(alert.Accept != null ? $" [{alert.Accept}]" : "")}");
             lock (PhoneState.Notes) foreach (var note in PhoneState.Notes) text.AppendLine("(" + note + ")");
