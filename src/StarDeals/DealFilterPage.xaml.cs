@@ -160,6 +160,7 @@ namespace RenroFen.StarDeals
             {
                 online.TextColor = Color.Black;
                 online.FontAttribute = FontAttributes.None;
+                selectedCategory.Remarks = selectedCategory.Remarks.Replace(online.Key, "");
             }
 
             // For an ordinary state Key, the other selections are kept so several states can be
