@@ -110,7 +110,7 @@ namespace StandIn
         static Page Leaf(Page page)
         {
             if (page is NavigationPage navigation) return Leaf(navigation.CurrentPage);
-            if (page is MasterDetailPage root) return Leaf(root.Detail);
+            if (page is FlyoutPage root) return Leaf(root.Detail);
             if (page is TabbedPage tabs) return Leaf(tabs.CurrentPage);
             return page;
         }
@@ -118,7 +118,7 @@ namespace StandIn
         static IEnumerable<Page> Chain(Page page)
         {
             yield return page;
-            var inner = (page as NavigationPage)?.CurrentPage ?? (page as MasterDetailPage)?.Detail ?? (page as TabbedPage)?.CurrentPage;
+            var inner = (page as NavigationPage)?.CurrentPage ?? (page as FlyoutPage)?.Detail ?? (page as TabbedPage)?.CurrentPage;
             if (inner != null)
                 foreach (var p in Chain(inner)) yield return p;
         }
@@ -145,7 +145,7 @@ namespace StandIn
             }
 
             var layers = new List<Page> { Window };
-            if (Window is MasterDetailPage md && md.IsPresented) layers.Add(md.Master);
+            if (Window is FlyoutPage md && md.IsPresented) layers.Add(md.Flyout);
             layers.AddRange(PopupNavigation.Instance.PopupStack);
             foreach (var layer in layers.Concat(shown))
             {

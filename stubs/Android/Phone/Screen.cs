@@ -50,8 +50,8 @@ namespace StandIn
         List<Page> Layers()
         {
             var layers = new List<Page>();
-            var root = Chain(Window).OfType<MasterDetailPage>().FirstOrDefault();
-            layers.Add(root != null && root.IsPresented ? root.Master : Leaf(Window));
+            var root = Chain(Window).OfType<FlyoutPage>().FirstOrDefault();
+            layers.Add(root != null && root.IsPresented ? root.Flyout : Leaf(Window));
             layers.AddRange(PopupNavigation.Instance.PopupStack);
             return layers;
         }
@@ -111,7 +111,9 @@ namespace StandIn
                 case Editor ed: return $"<{ed.Placeholder}: {ed.Text}>";
                 case ZXingBarcodeImageView code:
                     var matrix = code.Encode();
-                    return matrix == null ? "(no barcode)" : $"barcode {code.BarcodeFormat} {code.BarcodeValue} ({matrix.Width}x{matrix.Height}){(code.Parent is View p && p.Scale != 1 ? $" zoom {p.Scale:0.##}" : "")}";
+                    var zoom = 1.0;
+                    for (Element x = code; x != null; x = x.Parent) zoom *= (x as VisualElement)?.Scale ?? 1;
+                    return matrix == null ? "(no barcode)" : $"barcode {code.BarcodeFormat} {code.BarcodeValue} ({matrix.Width}x{matrix.Height}){(zoom != 1 ? $" zoom {zoom:0.##}" : "")}";
                 case Map map:
                     var region = map.VisibleRegion;
                     var pins = string.Join("; ", map.Pins.Select(pin => $"{pin.Label} ({pin.Address}) at {pin.Position.Latitude:0.####},{pin.Position.Longitude:0.####}"));
@@ -224,7 +226,7 @@ namespace StandIn
                 if (!popup.SendBackButtonPressed()) PopupNavigation.Instance.PopAsync();
                 return;
             }
-            if (Window is MasterDetailPage root && root.IsPresented) { root.IsPresented = false; return; }
+            if (Window is FlyoutPage root && root.IsPresented) { root.IsPresented = false; return; }
             if (Window.SendBackButtonPressed()) return;
             if (App.MainPage.Navigation.ModalStack.Count > 0) { App.MainPage.Navigation.PopModalAsync(); return; }
             PhoneState.Show("The app went to the background");
@@ -233,7 +235,7 @@ namespace StandIn
         /// <summary>Opens the side menu.</summary>
         public void Menu() => Act(() =>
         {
-            var root = Chain(Window).OfType<MasterDetailPage>().FirstOrDefault() ?? throw new InvalidOperationException("This screen has no side menu");
+            var root = Chain(Window).OfType<FlyoutPage>().FirstOrDefault() ?? throw new InvalidOperationException("This screen has no side menu");
             root.IsPresented = true;
         });
 
