@@ -81,12 +81,14 @@ namespace StandIn
         public static void WaitIdle(int timeoutMs = 60000)
         {
             var clock = Stopwatch.StartNew();
-            for (var quiet = 0; quiet < 8; )
+            for (var quiet = 0; quiet < 10; )
             {
                 if (clock.ElapsedMilliseconds > timeoutMs)
                     throw new TimeoutException("The app did not settle");
                 Thread.Sleep(10);
-                quiet = pending == 0 && timers == 0 && PhoneNetwork.InFlight == 0 ? quiet + 1 : 0;
+                // Work queued on the thread pool (a response's continuation, say) is on its way to the main thread.
+                var idle = pending == 0 && timers == 0 && PhoneNetwork.InFlight == 0 && ThreadPool.PendingWorkItemCount == 0;
+                quiet = idle ? quiet + 1 : 0;
             }
         }
 
