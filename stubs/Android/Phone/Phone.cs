@@ -36,7 +36,7 @@ namespace StandIn
         public static Phone Start(string storageFolder)
         {
             Directory.CreateDirectory(storageFolder);
-            var phone = current = new Phone();
+            var phone = new Phone();
             MainThread.Errors.Clear();
             lock (PhoneState.Notes) PhoneState.Notes.Clear();
             PhoneState.Gps = null;

@@ -82,7 +82,7 @@ namespace StandIn
                 foreach (var e in Visible(child)) yield return e;
         }
 
-        static IEnumerable<string> Lines(Element e)
+        IEnumerable<string> Lines(Element e)
         {
             if (e is VisualElement v && !v.IsVisible) yield break;
             var line = Line(e);
@@ -100,7 +100,7 @@ namespace StandIn
             }
         }
 
-        static string Line(Element e)
+        string Line(Element e)
         {
             switch (e)
             {
@@ -131,13 +131,10 @@ namespace StandIn
 
         static string Url(WebView web) => (web.Source as UrlWebViewSource)?.Url ?? (web.Source is HtmlWebViewSource ? "(html)" : "");
 
-        string WebTextOf(WebView web) => renderers.TryGetValue(web, out var r) ? ((Xamarin.Forms.Platform.Android.WebViewRenderer)r).Control?.PageText : null;
-
-        static Phone current;
-
-        static string WebText(WebView web)
+        /// <summary>The page text of the web view's native view, cut short.</summary>
+        string WebText(WebView web)
         {
-            var text = current?.WebTextOf(web) ?? "";
+            var text = renderers.TryGetValue(web, out var r) ? ((Xamarin.Forms.Platform.Android.WebViewRenderer)r).Control?.PageText ?? "" : "";
             return text.Length > 300 ? text.Substring(0, 300) + "…" : text;
         }
 
@@ -147,7 +144,7 @@ namespace StandIn
             for (var i = 0; i < items.Count; i++) yield return (items[i], i);
         }
 
-        static string CellText(Cell cell)
+        string CellText(Cell cell)
         {
             switch (cell)
             {
@@ -157,7 +154,7 @@ namespace StandIn
             }
         }
 
-        static string Flat(Element view) => string.Join(" | ", Lines(view));
+        string Flat(Element view) => string.Join(" | ", Lines(view));
 
         // ---- input ----
 
@@ -264,7 +261,7 @@ namespace StandIn
         }
 
         /// <summary>A list row whose text equals (or contains) the target, as the action of tapping it.</summary>
-        static object Row(Element top, string target, bool exact)
+        object Row(Element top, string target, bool exact)
         {
             foreach (var list in Visible(top).OfType<ListView>())
                 foreach (var (cell, i) in Cells(list))
