@@ -73,9 +73,9 @@ namespace RenroFen
             if (menu.TargetUrl == "https://www.retailer.example")
             {
                 await Launcher.OpenAsync(new System.Uri("https://www.retailer.example"));
-                // Clearing TargetUrl stops the final SetURL from also loading the site in the web
-                // view; it stays cleared, so later taps skip both.
-                menu.TargetUrl = "";
+                // Returning here stops the final SetURL from also loading the site in the web view.
+                IsPresented = false;
+                return;
             }
 
             if (menu.Title.Equals(Config.MENU_FAQ))
@@ -111,9 +111,9 @@ namespace RenroFen
 
             if (menu.Title.Equals(Config.MENU_LOGOUT))
             {
-                // Logout assumes the top of the stack is a HomePage; when another page is pushed
-                // this cast throws.
-                HomePage webPage = (HomePage)currentPage;
+                // Logout runs on the HomePage at the root of the stack, also when another page is
+                // pushed on top of it.
+                HomePage webPage = (HomePage)naviPage.RootPage;
                 webPage.DoLogout();
                 menuPage.UpdateProfile();
             }
