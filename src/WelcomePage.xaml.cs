@@ -14,7 +14,7 @@ namespace RenroFen
 
         void OnRegister(object sender, EventArgs e)
         {
-            url = Config.URL_ACTIVATE;
+            url = Config.URL_REGISTER;
 
             GoToNextPage();
         }
@@ -55,7 +55,7 @@ namespace RenroFen
                 var rootPage = naviPage.CurrentPage as HomePage;
 
                 rootPage.SetURL(url);
-                rootPage.SetSelectedTabAndMenu(Config.URL_REGISTER);
+                rootPage.SetSelectedTabAndMenu(url);
 
                 Navigation.PopModalAsync();
             }
