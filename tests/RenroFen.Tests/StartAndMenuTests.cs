@@ -9,7 +9,7 @@ namespace RenroFen.Tests
         [Theory]
         [InlineData("Continue", Config.HOMEPAGE)]
         [InlineData("Login", Config.URL_LOGIN)]
-        [InlineData("Register", Config.URL_ACTIVATE)]
+        [InlineData("Register", Config.URL_REGISTER)]
         [InlineData("Activate", Config.URL_ACTIVATE)]
         public void FirstLaunchWelcomesThenOpensTheHome(string button, string url)
         {
@@ -34,7 +34,7 @@ namespace RenroFen.Tests
             Assert.Contains("(Opened https://www.retailer.example/)", Screen);
             phone.Menu();
             phone.Tap("Website");
-            Assert.DoesNotContain("(Opened", Screen);
+            Assert.Contains("(Opened https://www.retailer.example/)", Screen);
             phone.Menu();
             phone.Tap("Share");
             Assert.Contains($"(Share: You should check out RenroFen App! {Config.URL_GOOGLE_PLAY})", Screen);
@@ -87,7 +87,11 @@ namespace RenroFen.Tests
         {
             SignIn();
             phone.Menu();
+            phone.Tap("FAQ");
+            phone.Menu();
             phone.Tap("Logout");
+            Assert.Contains("== FAQ ==", Screen);
+            phone.Back();
             Assert.Contains($"web {Config.HOMEPAGE} :", Screen);
             Assert.Contains("Guest", Lines);
             phone.Menu();
