@@ -47,7 +47,7 @@ namespace RenroFen
                 if (currentPage.GetType() == typeof(RootPage))
                 {
                     var naviPage = ((RootPage)Application.Current.MainPage).Detail as NavigationPage;
-                    var rootPage = naviPage.CurrentPage as HomePage;
+                    var rootPage = naviPage.RootPage as HomePage;
 
                     rootPage.SetURL(url);
                 }

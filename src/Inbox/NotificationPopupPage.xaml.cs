@@ -27,10 +27,9 @@ namespace RenroFen.Inbox
 
         protected override bool OnBackgroundClicked()
         {
-            // MarkAsRead is not awaited here, so the base result is returned while the request and
-            // the pop are still running.
+            // MarkAsRead closes the popup itself, so false keeps the plug-in from closing it again.
             MarkAsRead();
-            return base.OnBackgroundClicked();
+            return false;
         }
 
         private async void CloseButton_Tapped(object sender, EventArgs e)
