@@ -110,8 +110,8 @@ namespace RenroFen
 					} else if (e.Url.Contains ("waze:")) {
 						app = "Waze";
 					}
-					await DisplayAlert ("", string.Format ("You phone does not have {0} app", app), "OK");
 					e.Cancel = true;
+					await DisplayAlert ("", string.Format ("You phone does not have {0} app", app), "OK");
 				}
 				return;					
 			}
@@ -131,6 +131,7 @@ namespace RenroFen
 			if (e.Url.Equals ("https://www.elredex.example/")) {
 				e.Cancel = true;
 				homeWebView.Source = Config.HOMEPAGE;
+				return;
 			} 
 
 			if (e.Url.Contains("https://www.elredex.example") && !e.Url.Contains("/app") && !e.Url.Contains("apps-") && !e.Url.Contains("contest")) {
