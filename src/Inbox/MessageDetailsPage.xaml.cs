@@ -106,12 +106,12 @@ namespace RenroFen.Inbox
                 responseString = await requestUrl.GetStringAsync();
                 response = JsonConvert.DeserializeObject<ApiResponse>(responseString);
                 // Pops back to the list only on success; a failed request leaves the page open
-                // with the error just logged.
+                // with the error shown.
                 await this.Navigation.PopAsync();
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex);
+                HandleException(ex, "Oops, something went wrong");
             }
             finally
             {
