@@ -161,7 +161,7 @@ namespace RenroFen.Model
             }
             set
             {
-                if (!value.Equals(_fontAttributes))
+                if (!value.Equals(_textColor))
                 {
                     _textColor = value;
                     OnPropertyChanged("TextColor");

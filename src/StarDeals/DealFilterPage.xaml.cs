@@ -114,7 +114,7 @@ namespace RenroFen.StarDeals
 
             // Example: tap Selangor to get "Selangor," then "Selangor". Tap Johor to get
             // "Selangor,Johor," then "Selangor,Johor". Tap Selangor again to get ",Johor", which
-            // is left as it is because only the trailing comma is trimmed.
+            // the trim makes "Johor".
             if (selectedState.FontAttribute == FontAttributes.Bold)
             {
                 if (!string.IsNullOrEmpty(selectedCategory.Remarks))
@@ -124,10 +124,11 @@ namespace RenroFen.StarDeals
                 selectedCategory.Remarks += $"{selectedState.Key},";
             }
             else
-                selectedCategory.Remarks = selectedCategory.Remarks.Replace(selectedState.Key, "");
+                selectedCategory.Remarks = selectedCategory.Remarks.Replace(selectedState.Key, "").Replace(",,", ",");
 
-            // Each append leaves a trailing comma, so it has to be removed after every tap.
-            selectedCategory.Remarks = selectedCategory.Remarks.TrimEnd(',');
+            // Each append leaves a trailing comma, and a removed first Key a leading one, so both
+            // are trimmed after every tap.
+            selectedCategory.Remarks = selectedCategory.Remarks.Trim(',');
         }
 
         /// <summary>

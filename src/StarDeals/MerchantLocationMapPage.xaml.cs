@@ -36,8 +36,8 @@ namespace RenroFen.StarDeals
                 Address = shopLocation.Address1
             };
 
-            // This runs on every OnAppearing, so each time the page reappears it adds another pin
-            // at the same position.
+            // This runs on every OnAppearing, so the pin of an earlier appearance is cleared first.
+            shopMap.Pins.Clear();
             shopMap.Pins.Add(pin);
         }
     }
