@@ -107,13 +107,7 @@ namespace StandIn
 
         Page Window => App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
 
-        static Page Leaf(Page page)
-        {
-            if (page is NavigationPage navigation) return Leaf(navigation.CurrentPage);
-            if (page is FlyoutPage root) return Leaf(root.Detail);
-            if (page is TabbedPage tabs) return Leaf(tabs.CurrentPage);
-            return page;
-        }
+        static Page Leaf(Page page) => Chain(page).Last();
 
         static IEnumerable<Page> Chain(Page page)
         {
