@@ -47,9 +47,9 @@ namespace RenroFen
                 if (currentPage.GetType() == typeof(RootPage))
                 {
                     var naviPage = ((RootPage)Application.Current.MainPage).Detail as NavigationPage;
-                    var rootPage = naviPage.RootPage as HomePage;
+                    var homePage = naviPage.RootPage as HomePage;
 
-                    rootPage.SetURL(url);
+                    homePage.SetURL(url);
                 }
                 else
                 {

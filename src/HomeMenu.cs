@@ -30,10 +30,10 @@ namespace RenroFen
             // pairs, the third (item 5, blank).
             for (int i = 0; i < AllModels.Count; i += 2)
             {
-                var single = AllModels[i];
+                var first = AllModels[i];
                 var second = i + 1 < AllModels.Count ? AllModels[i + 1] : null;
 
-                ModelPairs.Add(new ModelPair(single, second));
+                ModelPairs.Add(new ModelPair(first, second));
             }
         }
 

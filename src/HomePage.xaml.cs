@@ -238,13 +238,13 @@ namespace RenroFen
 	
 			Config.Tabs selected = Config.Tabs.Home;
 
-			var master = Application.Current.MainPage as RootPage;
-			var menuPage = master.Master as MenuPage;
+			var root = Application.Current.MainPage as RootPage;
+			var menuPage = root.Master as MenuPage;
 			MenuItem menuItem = menuPage.menuList.FirstOrDefault (m => m.TargetUrl != null && m.TargetUrl.Equals(url));
 			if (menuItem != null) {
-				var SelectedMenus = menuPage.menuList.Where (m => m.TextColor == (Color)Application.Current.Resources ["PrimaryColor"]);
-				foreach (var SelectedMenu in SelectedMenus) {
-					SelectedMenu.SetColors (false);
+				var selectedMenus = menuPage.menuList.Where (m => m.TextColor == (Color)Application.Current.Resources ["PrimaryColor"]);
+				foreach (var selectedMenu in selectedMenus) {
+					selectedMenu.SetColors (false);
 				}
 				menuItem.SetColors (true);
 			}

@@ -44,24 +44,24 @@ namespace RenroFen
         {
             // FAQ, Contact Us and Legal open as pushed pages, so they leave the current menu
             // highlight untouched.
-            var tanpaSetheader = menu.Title.Equals(Config.MENU_LEGAL) 
+            var keepsHighlight = menu.Title.Equals(Config.MENU_LEGAL) 
                 || menu.Title.Equals(Config.MENU_CONTACT_US) 
                 || menu.Title.Equals(Config.MENU_FAQ);
 
-            if (selectedMenu != null && !tanpaSetheader)
+            if (selectedMenu != null && !keepsHighlight)
             {
                 selectedMenu.SetColors(false);
             }
 
             // Before any selection the start page counts as Home, so its highlight is cleared
             // explicitly.
-            if (selectedMenu == null && !tanpaSetheader)
+            if (selectedMenu == null && !keepsHighlight)
             {
                 var homeMenu = menuPage.menuList.FirstOrDefault(m => m.TargetUrl.Equals(Config.HOMEPAGE));
                 homeMenu.SetColors(false);
             }
 
-            if (!tanpaSetheader)
+            if (!keepsHighlight)
             {
                 selectedMenu = menu;
                 selectedMenu.SetColors(true);

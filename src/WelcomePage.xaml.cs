@@ -51,11 +51,11 @@ namespace RenroFen
             {
                 var naviPage = ((RootPage)Application.Current.MainPage).Detail as NavigationPage;
                 // Assumes the detail stack's current page is a HomePage; any other page makes
-                // rootPage null and SetURL throws.
-                var rootPage = naviPage.CurrentPage as HomePage;
+                // homePage null and SetURL throws.
+                var homePage = naviPage.CurrentPage as HomePage;
 
-                rootPage.SetURL(url);
-                rootPage.SetSelectedTabAndMenu(url);
+                homePage.SetURL(url);
+                homePage.SetSelectedTabAndMenu(url);
 
                 Navigation.PopModalAsync();
             }

@@ -62,12 +62,12 @@ namespace RenroFen.Droid
 		public void ShowToolbarIcon (bool visible)
 		{
 			var currentActivity = CrossCurrentActivity.Current.Activity as AppCompatActivity;
-			Android.Widget.ImageView btnHome = (Android.Widget.ImageView)currentActivity.FindViewById (Resource.Id.mainLogo);
+			Android.Widget.ImageView logo = (Android.Widget.ImageView)currentActivity.FindViewById (Resource.Id.mainLogo);
 
 			// FindViewById returns null when the current layout has no mainLogo view.
-			if (btnHome != null) {
+			if (logo != null) {
 				// Gone also frees the logo's layout space, unlike Invisible.
-				btnHome.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
+				logo.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
 			}
 		}
 

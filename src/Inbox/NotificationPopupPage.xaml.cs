@@ -68,8 +68,8 @@ namespace RenroFen.Inbox
                     bool hasSecondaryToolbarItem = np.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null;
                     // The badge goes on toolbar index 1 on iOS or when the root page has a
                     // toolbar item with Priority 0, else on index 0.
-                    bool showOnlyOnIoS = (Device.RuntimePlatform == Device.iOS) ? true : hasSecondaryToolbarItem;
-                    DependencyService.Get<INative>().SetBadge(np.RootPage, showOnlyOnIoS ? 1 : 0, RootPage.TotalUnreadMessage.ToString(), Color.Red, Color.White);
+                    bool shouldOverlay = (Device.RuntimePlatform == Device.iOS) ? true : hasSecondaryToolbarItem;
+                    DependencyService.Get<INative>().SetBadge(np.RootPage, shouldOverlay ? 1 : 0, RootPage.TotalUnreadMessage.ToString(), Color.Red, Color.White);
                 }
             }
             catch (Exception e)

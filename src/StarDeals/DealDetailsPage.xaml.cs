@@ -143,13 +143,13 @@ namespace RenroFen.StarDeals
         {
             var timeLeft = endDate - DateTime.Now;
 
-            string fomartedTimeLeft = $"{timeLeft.Days} day(s)";
+            string formattedTimeLeft = $"{timeLeft.Days} day(s)";
             if (timeLeft.Days == 0)
-                fomartedTimeLeft = $"{timeLeft.Hours} hours";
+                formattedTimeLeft = $"{timeLeft.Hours} hours";
             if (timeLeft.Days == 0 && timeLeft.Hours == 0)
-                fomartedTimeLeft = $"{timeLeft.Minutes} minutes";
+                formattedTimeLeft = $"{timeLeft.Minutes} minutes";
 
-            return fomartedTimeLeft;
+            return formattedTimeLeft;
         }
     }
 }

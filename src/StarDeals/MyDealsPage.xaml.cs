@@ -61,11 +61,11 @@ namespace RenroFen.StarDeals
 
                 UserDialogs.Instance.ShowLoading();
 
-                var signaureText = $"member_id={Config.UserId}";
+                var signatureText = $"member_id={Config.UserId}";
                 var url = baseUrl.AppendPathSegment("myDealList").SetQueryParams(new
                 {
                     member_id = Config.UserId,
-                    signature = GenerateSignature(signaureText, true)
+                    signature = GenerateSignature(signatureText, true)
                 });
 
                 var result = await url.GetJsonAsync<ApiResponse>();

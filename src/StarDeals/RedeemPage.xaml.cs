@@ -65,11 +65,11 @@ namespace RenroFen.StarDeals
 
                 if (result.Status == 0) { throw new Exception(result.Message); }
 
-                var dealRedeemCompletepage = new DealDownloadCompletePage(true);
+                var redeemCompletePage = new DealDownloadCompletePage(true);
                 // Back is hidden so that after redeeming, the user cannot return to the voucher's
                 // code screen.
-                NavigationPage.SetHasBackButton(dealRedeemCompletepage, false);
-                await Navigation.PushAsync(dealRedeemCompletepage);
+                NavigationPage.SetHasBackButton(redeemCompletePage, false);
+                await Navigation.PushAsync(redeemCompletePage);
             }
             catch (Exception ex)
             {

@@ -31,8 +31,8 @@ namespace RenroFen.StarDeals
 
             // This only works if the main page is a NavigationPage whose current page is a
             // RedeemPage; otherwise the cast throws or the next call fails on null.
-            var deaildetailpage = ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage as RedeemPage;
-            await deaildetailpage.ProceedRedeem();
+            var redeemPage = ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage as RedeemPage;
+            await redeemPage.ProceedRedeem();
         }
 
         void OnCancel(object sender, EventArgs e) => PopupNavigation.Instance.PopAsync();
