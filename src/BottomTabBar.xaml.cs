@@ -84,7 +84,7 @@ namespace RenroFen
             naviPage.BarTextColor = (Color)Application.Current.Resources["PrimaryColor"];
             Application.Current.MainPage = naviPage;
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 NavigationPage.SetTitleIcon(this, "");
             }

@@ -70,7 +70,7 @@ namespace RenroFen
             if (isSelected)
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryColor"];
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     FontAttribute = FontAttributes.Bold;
                 }

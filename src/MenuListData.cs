@@ -49,7 +49,7 @@ namespace RenroFen
                 IconSource = "letter"
             });
             // Share is offered only on Android.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 Add(new MenuItem()
                 {

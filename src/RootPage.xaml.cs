@@ -98,7 +98,7 @@ namespace RenroFen
             {
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    Uri = Device.RuntimePlatform == "Android" ? Config.URL_GOOGLE_PLAY : Config.URL_APP_STORE,
+                    Uri = Device.RuntimePlatform == Device.Android ? Config.URL_GOOGLE_PLAY : Config.URL_APP_STORE,
                     Title = "RenroFen",
                     Text = "You should check out RenroFen App!"
                 });
@@ -106,7 +106,7 @@ namespace RenroFen
 
             if (menu.Title.Equals(Config.MENU_RATE_US))
             {
-                await Launcher.OpenAsync(new System.Uri(Device.RuntimePlatform == "Android" ? Config.URL_GOOGLE_PLAY : Config.URL_APP_STORE));
+                await Launcher.OpenAsync(new System.Uri(Device.RuntimePlatform == Device.Android ? Config.URL_GOOGLE_PLAY : Config.URL_APP_STORE));
             }
 
             if (menu.Title.Equals(Config.MENU_LOGOUT))
@@ -153,7 +153,7 @@ namespace RenroFen
                 {
                     // Overlay index 1 is used when a priority 0 toolbar item exists or on iOS,
                     // otherwise 0.
-                    var shouldOverlay = naviPage.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null || Device.RuntimePlatform == "iOS" ? true : false;
+                    var shouldOverlay = naviPage.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null || Device.RuntimePlatform == Device.iOS ? true : false;
                     DependencyService.Get<INative>().SetBadge(naviPage.RootPage, shouldOverlay ? 1 : 0, totalMessage.ToString(), Color.Red, Color.White);
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Content;
+using Android.OS;
 using static Android.Webkit.WebSettings;
 using RenroFen.Droid;
 using Android.Webkit;
@@ -28,7 +29,7 @@ namespace RenroFen.Droid
                 Control.Settings.JavaScriptEnabled = true;
 
                 // this is so if the content is larger than the webviewer, it's scaled to fit
-                if ((int) global::Android.OS.Build.VERSION.SdkInt < 21)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                 {
                     Control.Settings.UseWideViewPort = true; // force WebView to work in older Android versions
                 }
@@ -48,7 +49,7 @@ namespace RenroFen.Droid
                 
                 // WebView.EvaluateJavascript exists from API 19 on; below that the delegate stays
                 // unset.
-                if ((int) Android.OS.Build.VERSION.SdkInt >= 19)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     webView.EvaluateJavascript = async js =>
                     {
