@@ -169,7 +169,7 @@ namespace RenroFen
         public void SetProfileTab(bool force = false)
         {
             tab3Label.Text = "Guest";
-            if (!string.IsNullOrEmpty(Config.Username) || force == true)
+            if (!string.IsNullOrEmpty(Config.Username) || force)
             {
                 tab3Label.Text = "Me";
             } 

@@ -190,7 +190,7 @@ namespace RenroFen
 		}
 
 		private void ShowRewardToolbarButton () {			
-			if (ToolbarItems.Count () > 2) {
+			if (ToolbarItems.Count > 2) {
 				return;
 			}
 
@@ -322,13 +322,12 @@ namespace RenroFen
 
 			try
 			{
-				var filter = "Popup Visual";
 				Url requestUrl = "https://www.elredex.example".AppendPathSegment("mapi/Notification")
 					.AppendPathSegment("listAll")
 					.SetQueryParams(new
 					{
 						MemberId = Config.UserId,
-						Filter = filter,
+						Filter = "Popup Visual",
 						AccessToken = GenerateSignature(string.Format("member_id={0}", Config.UserId), true)
 					}, Flurl.NullValueHandling.Remove);
 

@@ -25,13 +25,13 @@ namespace RenroFen
         /// than a chosen tint.
         /// </summary>
         public static readonly BindableProperty ForegroundProperty = BindableProperty.Create(propertyName: "Foreground",
-           returnType: typeof(Xamarin.Forms.Color), declaringType: typeof(IconView), defaultValue: default(Xamarin.Forms.Color));
+           returnType: typeof(Color), declaringType: typeof(IconView), defaultValue: default(Color));
 
 
 
-        public Xamarin.Forms.Color Foreground
+        public Color Foreground
         {
-            get { return (Xamarin.Forms.Color)GetValue(ForegroundProperty); }
+            get { return (Color)GetValue(ForegroundProperty); }
             set { SetValue(ForegroundProperty, value); }
         }
 

@@ -80,7 +80,7 @@ namespace RenroFen
 
             if (menu.Title.Equals(Config.MENU_FAQ))
             {
-                var url = String.Format("{0}/FAQ.html", $"{DependencyService.Get<INative>().BaseUrl}");
+                var url = $"{DependencyService.Get<INative>().BaseUrl}/FAQ.html";
                 await naviPage.Navigation.PushAsync(new WebViewPage(url, Config.MENU_FAQ));
             }
 
@@ -148,13 +148,12 @@ namespace RenroFen
         {
             if (naviPage.RootPage.ToolbarItems.Any())
             {
-                int totalMessage = TotalUnreadMessage;
-                if (totalMessage > 0)
+                if (TotalUnreadMessage > 0)
                 {
                     // Overlay index 1 is used when a priority 0 toolbar item exists or on iOS,
                     // otherwise 0.
-                    var shouldOverlay = naviPage.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null || Device.RuntimePlatform == Device.iOS ? true : false;
-                    DependencyService.Get<INative>().SetBadge(naviPage.RootPage, shouldOverlay ? 1 : 0, totalMessage.ToString(), Color.Red, Color.White);
+                    var shouldOverlay = naviPage.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null || Device.RuntimePlatform == Device.iOS;
+                    DependencyService.Get<INative>().SetBadge(naviPage.RootPage, shouldOverlay ? 1 : 0, TotalUnreadMessage.ToString(), Color.Red, Color.White);
                 }
             }
         }

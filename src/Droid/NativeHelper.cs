@@ -94,7 +94,7 @@ namespace RenroFen.Droid
 				// is ignored.
 				if (toolbar != null && !string.IsNullOrEmpty(value) && toolbar.Menu.Size() > toolbarIndex) {
 					var toolbarItem = toolbar.Menu.GetItem(toolbarIndex);
-					BadgeDrawable.SetBadgeText(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, toolbarItem, value, backgroundColor.ToAndroid(), textColor.ToAndroid());
+					BadgeDrawable.SetBadgeText(CrossCurrentActivity.Current.Activity, toolbarItem, value, backgroundColor.ToAndroid(), textColor.ToAndroid());
 				}
 			});
 		}

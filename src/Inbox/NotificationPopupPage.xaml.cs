@@ -54,7 +54,7 @@ namespace RenroFen.Inbox
                                        }, Flurl.NullValueHandling.Remove);
                 // The request task is not awaited, so the count drops and the badge updates
                 // whether or not the server call succeeds.
-                var endPointResponse = requestUrl.GetStringAsync();
+                _ = requestUrl.GetStringAsync();
 
                 // Guard keeps the unread count from going below zero.
                 if (RootPage.TotalUnreadMessage > 0)
@@ -68,7 +68,7 @@ namespace RenroFen.Inbox
                     bool hasSecondaryToolbarItem = np.RootPage.ToolbarItems.FirstOrDefault(ti => ti.Priority == 0) != null;
                     // The badge goes on toolbar index 1 on iOS or when the root page has a
                     // toolbar item with Priority 0, else on index 0.
-                    bool shouldOverlay = (Device.RuntimePlatform == Device.iOS) ? true : hasSecondaryToolbarItem;
+                    bool shouldOverlay = Device.RuntimePlatform == Device.iOS || hasSecondaryToolbarItem;
                     DependencyService.Get<INative>().SetBadge(np.RootPage, shouldOverlay ? 1 : 0, RootPage.TotalUnreadMessage.ToString(), Color.Red, Color.White);
                 }
             }

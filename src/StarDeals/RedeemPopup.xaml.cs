@@ -31,7 +31,7 @@ namespace RenroFen.StarDeals
 
             // This only works if the main page is a NavigationPage whose current page is a
             // RedeemPage; otherwise the cast throws or the next call fails on null.
-            var redeemPage = ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage as RedeemPage;
+            var redeemPage = ((NavigationPage)Application.Current.MainPage).CurrentPage as RedeemPage;
             await redeemPage.ProceedRedeem();
         }
 

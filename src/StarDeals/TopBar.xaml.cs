@@ -31,7 +31,7 @@ namespace RenroFen.StarDeals
             BasePage.SelectedStarDealTab = Config.StarDealTabs.All;
             SetSelectedTab();
 
-            RenroFen.StarDeals.AllDealsPage destinationPage;
+            AllDealsPage destinationPage;
 
             // Compares exact types, so a subclass of StarDealCategory gets the unfiltered page.
             if(sender.GetType() == typeof(StarDealCategory)){
