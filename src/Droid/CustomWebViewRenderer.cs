@@ -4,9 +4,11 @@ using Xamarin.Forms.Platform.Android;
 using Android.Content;
 using Android.OS;
 using static Android.Webkit.WebSettings;
+using RenroFen;
 using RenroFen.Droid;
 using Android.Webkit;
 using System.Threading.Tasks;
+using WebView = Xamarin.Forms.WebView;
 
 [assembly: ExportRenderer(typeof(CustomWebView), typeof(CustomWebViewRenderer))]
 namespace RenroFen.Droid
