@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading.Tasks;
 using RenroFen.Inbox;
 using RenroFen.Model;
@@ -414,12 +412,7 @@ namespace RenroFen
 				campaignBackgroundImage.Source = result ["backgroundImage"].ToString ();
 				journalLabel.TextColor = Color.FromHex(result ["textColor"].ToString());
 
-				string key = string.Format ("{0}{1}{2}", Config.CardNumber, DateTime.Now.ToString ("yyyy-MM-dd"), "API_SALT_PLACEHOLDER");
-				using (MD5 md5Hash = MD5.Create ()) {
-					byte[] dataToHash = Encoding.ASCII.GetBytes (key);
-					byte[] sBytes = md5Hash.ComputeHash (dataToHash);                    
-					key = BitConverter.ToString (sBytes).Replace ("-", "").ToLower ();
-				}
+				string key = GenerateSignature (Config.CardNumber, true);
 
 				url = "https://www.elredex.example".AppendPathSegment ("a/MobileAppApi/getCampaignSpending").
 							SetQueryParams (new {
@@ -496,12 +489,7 @@ namespace RenroFen
 				campaignBackgroundImage.Source = result ["backgroundImage"].ToString ();
 				journalLabel.TextColor = Color.FromHex(result ["textColor"].ToString());
 
-				string key = string.Format ("{0}{1}{2}", Config.CardNumber, DateTime.Now.ToString ("yyyy-MM-dd"), "API_SALT_PLACEHOLDER");
-				using (MD5 md5Hash = MD5.Create ()) {
-					byte[] dataToHash = Encoding.ASCII.GetBytes (key);
-					byte[] sBytes = md5Hash.ComputeHash (dataToHash);                    
-					key = BitConverter.ToString (sBytes).Replace("-", "").ToLower();
-				}
+				string key = GenerateSignature (Config.CardNumber, true);
 
 				url = "https://www.elredex.example".AppendPathSegment ("a/MobileAppApi/getJournalSpending").
 							SetQueryParams (new {
